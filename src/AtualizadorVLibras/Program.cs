@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Windows.Forms;
 
@@ -18,10 +19,10 @@ namespace AtualizadorVLibras
         static void Main()
         {
             //Url para download dos arquivos
-            string urlInstall = "https://vlibras.gov.br/files/desktop/windows/";
+            string urlInstall = ConfigurationManager.AppSettings["urlInstall"];
             // DownloadSignalsList appends its query directly to this value, so the trailing slash
             // is required.
-            string dictionaryUrl = "https://dicionario2.vlibras.gov.br/";
+            string dictionaryUrl = ConfigurationManager.AppSettings["dictionaryUrl"];
             
             // Caminho do diretório da instalação durante a extração
             string currentdir = Directory.GetCurrentDirectory();
