@@ -19,21 +19,22 @@ namespace AtualizadorVLibras
             //Caminho para salvar a lista de sinais
             String jsonPath = Path.Combine(bundlesPath, "dictionary.json");
 
-            // Errors are only printed to the console, so the caller's catch never sees them and
-            // logs success even when the download failed.
+            // Errors are printed to the console and passed on, so the caller logs the failure.
             try
             {
                 // TLS 1.2 must be set before the request, because .NET Framework 4.5 does not
                 // enable it by default.
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                 // Faz o download da Lista e salva no diretório bundles
-                WebClient client = new WebClient();
-                client.Encoding = Encoding.UTF8;
-                String json = client.DownloadString(urlPkg);
-                // This overwrites any earlier dictionary.json in full.
-                File.WriteAllText(jsonPath, json);
+                using (WebClient client = new WebClient())
+                {
+                    client.Encoding = Encoding.UTF8;
+                    String json = client.DownloadString(urlPkg);
+                    // This overwrites any earlier dictionary.json in full.
+                    File.WriteAllText(jsonPath, json);
+                }
             }
-            catch (Exception e) { Console.WriteLine("Erro: {0}\nAperte alguma tecla para continuar.", e); }
+            catch (Exception e) { Console.WriteLine("Erro: {0}\nAperte alguma tecla para continuar.", e); throw; }
         }
         
         public static void DownloadBundlesPackages(string url, string rootPath, string extractPath)

@@ -59,8 +59,9 @@ namespace AtualizadorVLibras {
 
         public static void DownloadFileToPath(string url, string path) {
             try {
-                var wc = new TimeoutWebClient();
-                wc.DownloadFile(url, path);
+                using (var wc = new TimeoutWebClient()) {
+                    wc.DownloadFile(url, path);
+                }
             }
             catch (Exception ex) {
                 Console.WriteLine("Erro: {0}\nAperte alguma tecla para continuar.", ex);

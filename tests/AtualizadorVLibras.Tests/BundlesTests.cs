@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text;
 using Xunit;
 
@@ -18,6 +19,7 @@ namespace AtualizadorVLibras.Tests
             {
                 server.Files["signs?version=2018.3.1"] = Encoding.UTF8.GetBytes("[\"AÇÃO\",\"ÁRVORE\"]");
                 BundlesManager.DownloadSignalsList(server.Url, bundles);
+                Assert.Throws<WebException>(() => BundlesManager.DownloadSignalsList(server.Url + "nada/", bundles));
             }
             Assert.Equal("[\"AÇÃO\",\"ÁRVORE\"]", File.ReadAllText(dictionary, Encoding.UTF8));
         }
@@ -72,12 +74,17 @@ namespace AtualizadorVLibras.Tests
             Directory.CreateDirectory(Path.Combine(destination, "a", "b"));
             File.WriteAllText(Path.Combine(destination, "a", "b", "c.txt"), "conteúdo antigo");
             string zip = Path.Combine(root, "pacote.zip");
-            File.WriteAllBytes(zip, LocalServer.Zip("a/b/c.txt", "d/e.txt", "../fora.txt"));
+            File.WriteAllBytes(zip, LocalServer.Zip("a/b/c.txt", "d/e.txt"));
 
             ZipUtils.ExtractToDirectory(zip, destination, true);
 
             Assert.Equal("a/b/c.txt", File.ReadAllText(Path.Combine(destination, "a", "b", "c.txt")));
             Assert.Equal("d/e.txt", File.ReadAllText(Path.Combine(destination, "d", "e.txt")));
+            // The zip is closed after extraction, so it can be written again.
+            File.WriteAllBytes(zip, LocalServer.Zip("d/e.txt", "../fora.txt"));
+            using (File.Open(Path.Combine(destination, "d", "e.txt"), FileMode.Open, FileAccess.Read, FileShare.None))
+                Assert.Throws<IOException>(() => ZipUtils.ExtractToDirectory(zip, destination, true));
+            Assert.Throws<IOException>(() => ZipUtils.ExtractToDirectory(zip, destination, true));
             Assert.False(File.Exists(Path.Combine(root, "fora.txt")));
         }
 
