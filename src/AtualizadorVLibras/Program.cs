@@ -33,9 +33,9 @@ namespace AtualizadorVLibras
             // Caminho do diretório aonde o VLibras será armazenado
             string vLibrasFolder = Path.Combine(rootPath, "VLibras");
             // Caminho do diretório aonde os pacotes de linguagem de sinais serão armazenados
-            string picPath = Path.Combine(rootPath, "Bundles");
+            string bundlesPath = Path.Combine(rootPath, "Bundles");
             // Caminho do diretório aonde o Python Portátil será armazenado
-            string pyZipPath = Path.Combine(rootPath, "Python");
+            string pythonFolder = Path.Combine(rootPath, "Python");
             // Caminho do diretório aonde o log será armazenado
             string logFolder = Path.Combine(rootPath, "Log");
             //Arquivos de versão presentes na Instalação
@@ -52,11 +52,11 @@ namespace AtualizadorVLibras
             if (!Directory.Exists(vLibrasFolder))
                 Directory.CreateDirectory(vLibrasFolder);
 
-            if (!Directory.Exists(picPath))
-                Directory.CreateDirectory(picPath);
+            if (!Directory.Exists(bundlesPath))
+                Directory.CreateDirectory(bundlesPath);
 
-            if (!Directory.Exists(pyZipPath))
-                Directory.CreateDirectory(pyZipPath);
+            if (!Directory.Exists(pythonFolder))
+                Directory.CreateDirectory(pythonFolder);
 
             if (!Directory.Exists(logFolder))
                 Directory.CreateDirectory(logFolder);
@@ -143,12 +143,12 @@ namespace AtualizadorVLibras
             LogUtils.WriteLineLog("\nExtraindo cópia portátil do python.",filePath);
             // Python uses the same rule as the application: extract only when the version differs,
             // then record the version after success.
-            if (!Requirements.CheckVersion(Path.Combine(currentdir, versionPythonFileName), Path.Combine(pyZipPath, versionPythonFileName)))
+            if (!Requirements.CheckVersion(Path.Combine(currentdir, versionPythonFileName), Path.Combine(pythonFolder, versionPythonFileName)))
             {
                 try
                 {
-                    ZipUtils.ExtractToDirectory(Path.Combine(currentdir, pyPortZipPath), pyZipPath, true);
-                    File.Copy(Path.Combine(currentdir, versionPythonFileName), Path.Combine(pyZipPath, versionPythonFileName), true);
+                    ZipUtils.ExtractToDirectory(Path.Combine(currentdir, pyPortZipPath), pythonFolder, true);
+                    File.Copy(Path.Combine(currentdir, versionPythonFileName), Path.Combine(pythonFolder, versionPythonFileName), true);
                     LogUtils.WriteLineLog("Extração Python concluída.",filePath);
                 }
                 catch
@@ -182,7 +182,7 @@ namespace AtualizadorVLibras
             {
                 // Points the environment variables at the new application and Python folders. It
                 // must run after extraction so that those folders are filled.
-                Requirements.ResetEnvVar(vLibrasFolder, pyZipPath);
+                Requirements.ResetEnvVar(vLibrasFolder, pythonFolder);
                 LogUtils.WriteLineLog("Variáveis de ambiente configuradas com sucesso.",filePath);
             }
             catch (Exception e)
@@ -207,7 +207,7 @@ namespace AtualizadorVLibras
             LogUtils.WriteLineLog("Baixando lista de sinais",filePath);
             try
             {
-                BundlesManager.DownloadSignalsList(dictionaryUrl, picPath);
+                BundlesManager.DownloadSignalsList(dictionaryUrl, bundlesPath);
                 LogUtils.WriteLineLog("Lista de sinais baixado com sucesso.", filePath);
             }
             catch(Exception e)
@@ -222,7 +222,7 @@ namespace AtualizadorVLibras
             {
                 // Bundle zips are stored in the root folder and are extracted into the bundles
                 // folder, the same layout the extraction step reads.
-                BundlesManager.DownloadBundlesPackages(urlInstall, rootPath, picPath);
+                BundlesManager.DownloadBundlesPackages(urlInstall, rootPath, bundlesPath);
                 LogUtils.WriteLineLog("Pacote de sinais baixado com sucesso.",filePath);
             }
             catch (Exception e)
@@ -237,7 +237,7 @@ namespace AtualizadorVLibras
             {
                 // Extraction comes after the download so that bundles just updated, whose markers
                 // were deleted, are extracted again.
-                BundlesManager.ExtractBundlesPackagesOverWrite(urlInstall, rootPath, picPath);
+                BundlesManager.ExtractBundlesPackagesOverWrite(urlInstall, rootPath, bundlesPath);
                 LogUtils.WriteLineLog("Pacote de sinais extraído com sucesso.",filePath);
             }catch (Exception e)
             {
