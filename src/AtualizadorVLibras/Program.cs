@@ -83,9 +83,9 @@ namespace AtualizadorVLibras
                 else
                 {
                     LogUtils.WriteLineLog("O JAVA instalado é uma versão diferente da 8",filePath);
-                    DialogResult Resultado = MessageBox.Show("Por favor, antes de fazer a instalação  do VLibras," +
-                                                             " instale o JAVA versão 8. Reinicie o computador após" +
-                                                             " a instalação do JAVA","Erro durante instalação");
+                    MessageBox.Show("Por favor, antes de fazer a instalação  do VLibras," +
+                                    " instale o JAVA versão 8. Reinicie o computador após" +
+                                    " a instalação do JAVA","Erro durante instalação");
                     // Exit code 2 ends the installer before anything is extracted, so the machine
                     // is left unchanged apart from the folders and the log.
                     Environment.Exit(2);
@@ -94,9 +94,9 @@ namespace AtualizadorVLibras
             else
             {
                 LogUtils.WriteLineLog("O JAVA não está instalado\n",filePath);
-                DialogResult Resultado = MessageBox.Show("Por favor, antes de fazer a instalação  do VLibras," +
-                                                         " instale o JAVA versão 8. Reinicie o computador após" +
-                                                         " a instalação do JAVA","Erro durante instalação");
+                MessageBox.Show("Por favor, antes de fazer a instalação  do VLibras," +
+                                " instale o JAVA versão 8. Reinicie o computador após" +
+                                " a instalação do JAVA","Erro durante instalação");
                 Environment.Exit(2);
             }
 
@@ -247,7 +247,7 @@ namespace AtualizadorVLibras
             
             Console.WriteLine("Pré-requisitos verificados.");
             // The completion message is shown even if earlier steps logged errors.
-            DialogResult Result = MessageBox.Show("Instalação concluída", "Operação concluída");
+            MessageBox.Show("Instalação concluída", "Operação concluída");
         }
     }
 }
