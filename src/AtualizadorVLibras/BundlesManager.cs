@@ -14,8 +14,7 @@ namespace AtualizadorVLibras
         public static void DownloadSignalsList(string url, string bundlesPath)
         {
             //URL de download da lista de sinais
-            string march = "signs?version=2018.3.1";
-            string urlPkg = url + march;
+            string urlPkg = url + "signs?version=2018.3.1";
             //Caminho para salvar a lista de sinais
             String jsonPath = Path.Combine(bundlesPath, "dictionary.json");
 
